@@ -117,7 +117,10 @@ namespace Start
             {
                 try
                 {
-                    this.BeginInvoke(new Handler<string>(this.UpdateStatusText), "Searching for a robotcontroller system...");
+                    if (_startupMode == StartupMode.Unknown)
+                    {
+                        this.BeginInvoke(new Handler<string>(this.UpdateStatusText), "Searching for a robotcontroller system...");
+                    }
 
                     var commandDevice = new CommandDevice();
                     commandDevice.ConnectionChanged += new CommandDevice.Handler<bool>(this.commandDevice_ConnectionChanged);

@@ -70,10 +70,14 @@ namespace Start.Tests
         }
 
         [Fact]
-        public void ShowsTheControllersClock()
+        public void ShowsTheControllersClockAndKeepsItsStartupMode()
         {
             this.WriteController("10:11:12", "Restart");
             Assert.True(this.PumpUntil(() => this.Text("lblTime") == "10:11:12", 6));
+            Assert.True(this.PumpUntil(() => this.Text("lblStatus") == "Restart in progress...", 1));
+
+            // Further polls must not put the searching text back while the controller answers.
+            Assert.False(this.PumpUntil(() => this.Text("lblStatus") != "Restart in progress...", 1));
         }
 
         [Fact]
