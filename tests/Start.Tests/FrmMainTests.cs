@@ -23,7 +23,7 @@ namespace Start.Tests
         private readonly StringWriter _log = new StringWriter();
         private readonly TextWriter _error = Console.Error;
         private readonly TextWriter _syncLog;
-        private FrmMain _form;
+        private readonly FrmMain _form;
 
         public FrmMainTests()
         {
