@@ -122,17 +122,17 @@ namespace Start
                         this.BeginInvoke(new Handler<string>(this.UpdateStatusText), "Searching for a robotcontroller system...");
                     }
 
-                    var commandDevice = new CommandDevice();
-                    commandDevice.ConnectionChanged += new CommandDevice.Handler<bool>(this.commandDevice_ConnectionChanged);
-                    commandDevice.Connect();
-
-                    if (_waitForConnection.WaitOne(2000, false))
+                    using (var commandDevice = new CommandDevice())
                     {
-                        this.Invoke(new Handler<string>(this.UpdateTime), commandDevice.Time);
-                        this.Invoke(new Handler<StartupMode>(this.UpdateStatus), commandDevice.StartupMode);
-                    }
+                        commandDevice.ConnectionChanged += new CommandDevice.Handler<bool>(this.commandDevice_ConnectionChanged);
+                        commandDevice.Connect();
 
-                    commandDevice.Dispose();
+                        if (_waitForConnection.WaitOne(2000, false))
+                        {
+                            this.Invoke(new Handler<string>(this.UpdateTime), commandDevice.Time);
+                            this.Invoke(new Handler<StartupMode>(this.UpdateStatus), commandDevice.StartupMode);
+                        }
+                    }
                 }
                 catch(Exception ex)
                 {
