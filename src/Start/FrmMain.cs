@@ -1,9 +1,3 @@
-using ABB.Robotics.Paint.CommandDevice;
-using ABB.Robotics.Paint.Log.Network;
-using ABB.Robotics.Paint.Logging;
-using ABB.Robotics.Paint.TPU.Hardware.PxTPU;
-using Start.Properties;
-
 namespace Start
 {
     #region Using Directives
