@@ -206,8 +206,7 @@ namespace Start
 
                 this.progressController.Invalidate();
 
-                var unusedWatchDogTimeout = ((_watchDog--) < 0);
-                if (unusedWatchDogTimeout && (_startupMode != StartupMode.Unknown))
+                if ((_watchDog-- < 0) && (_startupMode != StartupMode.Unknown))
                 {
                     this.Reset();
                 }
